@@ -10,7 +10,6 @@ using SolidWorks.Interop.sldworks;
 using Xarial.XCad.Extensions;
 using Xarial.XCad.SolidWorks.Documents;
 using Xarial.XCad.Documents.Exceptions;
-using Xarial.XCad.Documents.Services;
 using Xarial.XCad.Documents;
 
 namespace model_reader
@@ -48,6 +47,7 @@ namespace model_reader
                 .WithParsed<Options>(o =>
                 {
                     parser = new Parser(config => config.HelpWriter = Console.Out);
+                    parser.ParseArguments<Options>(new[] { "--help" });
                     Console.WriteLine("--");
                 });
             }
@@ -80,6 +80,7 @@ namespace model_reader
                             type = o.type;
                             verbose = o.Verbose;
                             flatten = o.Flatten;
+                            configuration = o.configuration;
                         });
                     // Positions are read from the raw command line, so the model path must be the
                     // first token and the target the second. Named options do not shift these
