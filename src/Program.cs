@@ -40,6 +40,7 @@ namespace model_reader
             string[] cmdArgs = System.Environment.GetCommandLineArgs();
             if (cmdArgs.Length == 1)
             {
+                Console.WriteLine("Need at least one argument : Input path");
             }
             else if (cmdArgs.Length == 2 && cmdArgs[1] == "help")
             {
@@ -159,6 +160,14 @@ namespace model_reader
                     // This is the only step that writes files. It returns one status code per
                     // document.
                     statuses = (int[])swModelExt.SavePackAndGo(swPackAndGo);
+                    for (s = 0; s < statuses.Length; s++)
+                    {
+                        if (statuses[s] != 0)
+                        {
+                            Console.Error.WriteLine("Pack and Go failed for {0}, status {1}", ((string[])fileNamesArray)[s], statuses[s]);
+                            System.Environment.ExitCode = 1;
+                        }
+                    }
                     app.Close();
                 }
             }

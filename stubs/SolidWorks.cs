@@ -43,18 +43,26 @@ namespace SolidWorks.Interop.sldworks
             return new PackAndGo(Path.GetFullPath(path));
         }
 
-        // Copies each document to its save-to name, making the folders: one status a document, 0 when saved.
+        // Copies each document to its save-to name, making the folders: one status a document, 0 when saved, 1 when not.
         public int[] SavePackAndGo(PackAndGo packAndGo)
         {
             packAndGo.GetDocumentSaveToNames(out object documents, out object targets);
             string[] from = (string[])documents;
             string[] to = (string[])targets;
+            int[] statuses = new int[from.Length];
             for (int i = 0; i < from.Length; i++)
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(to[i]));
-                File.Copy(from[i], to[i], true);
+                try
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(to[i]));
+                    File.Copy(from[i], to[i], true);
+                }
+                catch (IOException)
+                {
+                    statuses[i] = 1;
+                }
             }
-            return new int[from.Length];
+            return statuses;
         }
     }
 
