@@ -146,7 +146,6 @@ namespace model_reader
                     // Flattening is always turned on here, whatever the flatten option says, so
                     // all files land in one folder.
                     swPackAndGo.FlattenToSingleFolder = true;
-                    swPackAndGo.FlattenToSingleFolder = true;
                     status = swPackAndGo.GetDocumentSaveToNames(out object fileNamesArray, out object desFileNamesArray);
 
 
