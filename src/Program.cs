@@ -110,7 +110,7 @@ namespace model_reader
                     // ISwDocument exposes the native IModelDoc2 that Pack and Go needs.
                     IModelDoc2 swNativeModel = ((ISwDocument)app.Documents.Open(filePath, DocumentState_e.ReadOnly)).Model;
                     swModel = (ModelDoc2)swNativeModel;
-                    swModelExt = (ModelDocExtension)swModel.Extension;
+                    swModelExt = swModel.Extension;
                     if (verbose == true)
                     {
                         Console.WriteLine("Config {0}", configuration);
@@ -118,7 +118,7 @@ namespace model_reader
                     }
 
                     Configuration swConfiguration;
-                    ConfigurationManager swConfMgr = (ConfigurationManager)swModel.ConfigurationManager;
+                    ConfigurationManager swConfMgr = swModel.ConfigurationManager;
 
 
                     // The active configuration of the opened file is reported here, not the
@@ -131,7 +131,7 @@ namespace model_reader
 
                     // Drawings, simulation results and toolbox parts must be included before the
                     // save-to names are read, so that they appear in the list.
-                    swPackAndGo = (PackAndGo)swModelExt.GetPackAndGo();
+                    swPackAndGo = swModelExt.GetPackAndGo();
                     swPackAndGo.IncludeDrawings = true;
                     swPackAndGo.IncludeSimulationResults = true;
                     swPackAndGo.IncludeToolboxComponents = true;
