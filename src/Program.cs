@@ -63,8 +63,6 @@ namespace model_reader
                     ModelDoc2 swModel = default(ModelDoc2);
                     ModelDocExtension swModelExt = default(ModelDocExtension);
 
-                    string[] arguments = System.Environment.GetCommandLineArgs();
-                    
                     //Get parameters
                     string outputFile = "";
                     string filePath = "";
@@ -74,7 +72,6 @@ namespace model_reader
                     bool flatten = true;
                     bool verbose = true;
 
-                    parser = new Parser(config => config.HelpWriter = Console.Out);
                     Parser.Default.ParseArguments<Options>(args)
                         .WithParsed<Options>(o =>
                         {
@@ -86,21 +83,21 @@ namespace model_reader
                     // Positions are read from the raw command line, so the model path must be the
                     // first token and the target the second. Named options do not shift these
                     // positions.
-                    switch (arguments.Length)
+                    switch (cmdArgs.Length)
                     {
                         case 1:
                             Console.WriteLine("Need at least one argument : Input path");
                             return;
                         case 2:
-                            filePath = arguments[1];
+                            filePath = cmdArgs[1];
                             // By default the target sits beside the model, named from its stem, so
                             // C:\m\asm.sldasm gives C:\m\asm_bom_.xlsx. FileInfo.Directory needs
                             // filePath to have a resolvable parent folder.
                             outputFile = Path.Combine(new FileInfo(filePath).Directory.FullName, Path.GetFileNameWithoutExtension(filePath) + "_bom_.xlsx");
                             break;
                         case int n when n > 2:
-                            filePath = arguments[1];
-                            outputFile =  arguments[2];
+                            filePath = cmdArgs[1];
+                            outputFile =  cmdArgs[2];
                             break;
                     }
 
